@@ -1,0 +1,69 @@
+using EntityStates;
+using RelicMod.Modules;
+using RelicMod.Modules.Components;
+using RoR2;
+using UnityEngine;
+
+namespace RelicMod.SkillStates
+{
+    public class BuffGlaiveCatchState : BaseSkillState
+    {
+        private float stopwatch;
+        private float duration = 0.25f; 
+        public float dashStopwatch;
+
+        public static float buffDuration = 2;
+
+        private float bonusDashForce = 4f;
+        private float smallHopStrength = 3f;
+        public static float antigravityStrength = 30f;
+        public static float speedPenalty = 0.75f;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+
+            EntityStateMachine machine = base.characterBody.GetComponents<EntityStateMachine>()[2];
+
+            if (machine && !base.isGrounded && machine.state.ToString() == "RelicMod.SkillStates.MagnetDash")
+            {
+                machine.SetNextStateToMain();
+                duration = 0;
+                Vector3 a = base.characterMotor.velocity.normalized + base.inputBank.moveVector;
+                float b = base.characterMotor.velocity.magnitude * speedPenalty;
+                base.characterMotor.ApplyForce((a * b) * this.bonusDashForce, false, false);
+                base.SmallHop(base.characterMotor, 9);
+            }
+            else if (!base.isGrounded) base.characterMotor.velocity.y = smallHopStrength;
+            else duration = 0;
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+
+            this.stopwatch += Time.fixedDeltaTime;
+
+            EntityStateMachine machine = base.characterBody.GetComponents<EntityStateMachine>()[2];
+
+            if (this.stopwatch >= duration || machine.state.ToString() == "RelicMod.SkillStates.MagnetDash")
+            {
+                outer.SetNextStateToMain();
+            }
+            else
+            {
+                RoR2.CharacterMotor motor = base.characterMotor;
+                {
+                    motor.velocity = base.inputBank.moveVector * moveSpeedStat * speedPenalty;
+
+                    motor.velocity.y += antigravityStrength * Time.fixedDeltaTime * (1 - (stopwatch / duration));
+                }
+            }
+        }
+
+        public override void OnExit()
+        {
+            base.OnExit();
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using EntityStates;
+using R2API;
+using RelicMod.Modules;
+using RelicMod.Modules.Components;
+using RoR2;
+using System;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace RelicMod.SkillStates
+{
+    public class BoomerangThrow : BaseSkillState
+    {
+        public static float damageCoefficient = 17.5f;
+        public static float procCoefficient = 0.4f;
+        public static float baseDuration = 1.2F;
+        public static float projectileAngle = 20f;
+        
+        private float duration;
+        private float fireTime;
+        private bool hasFired;
+        
+        private Animator animator;
+        private Ray aimRay;
+
+        public override void OnEnter()
+        {
+            base.OnEnter();
+            
+            this.duration = baseDuration / this.attackSpeedStat;
+            this.fireTime = 0.575f * duration;
+
+            base.characterBody.SetAimTimer(2f);
+            this.animator = base.GetModelAnimator();
+            PlayAnimation("Gesture, Override", "Throw", "ThrowBomb.playbackRate", this.duration);
+            if (!base.isGrounded)
+            {
+                base.characterMotor.velocity.y = 0f;
+                base.SmallHop(base.characterMotor, 5);
+            }
+
+            base.characterBody.AddTimedBuff(RelicMod.Modules.Buffs.discBuff, 5f);
+        }
+
+        public override void OnExit()
+        {
+            base.OnExit();
+        }
+
+        private void Fire()
+        {
+            if (!this.hasFired)
+            {
+                this.hasFired = true;
+
+                GameObject firedPrefab = Projectiles.rangPrefab;
+                GameObject firedPrefab2 = Projectiles.rangPrefab;
+
+                BoomerangComponent firedComponent = firedPrefab.GetComponent<BoomerangComponent>();
+                BoomerangComponent firedComponent2 = firedPrefab2.GetComponent<BoomerangComponent>();
+
+                this.aimRay = base.GetAimRay();
+
+                float distanceTime = firedComponent.lifetimeBeforeTurning;
+                float forwardSpeed = firedPrefab.GetComponent<RoR2.Projectile.ProjectileSimple>().desiredForwardSpeed;
+
+                float distance = distanceTime * forwardSpeed;
+
+                float angleBetween = projectileAngle;
+
+                float cSpeed = 2 * angleBetween / distanceTime;
+                float cSpeed2 = -2 * angleBetween / distanceTime;
+
+                Vector3 firingOrigin = this.aimRay.origin;
+                Vector3 firingDirection = this.aimRay.direction;
+                Vector3 firingDirection2;
+                Vector3 firingDirection3;
+                Vector3 rotationAxis = Vector3.zero;
+
+                float dirX = firingDirection.x;
+                float dirY = firingDirection.y;
+                float dirZ = firingDirection.z;
+
+                float sqrtParam = (float)Math.Sqrt(Math.Pow(dirX, 2) + Math.Pow(dirZ, 2));
+
+                rotationAxis.y = sqrtParam;
+                rotationAxis.x = -dirY * dirX / sqrtParam;
+                rotationAxis.z = -dirY * dirZ / sqrtParam;
+
+                Vector3 axis = rotationAxis;
+
+                firingDirection2 = Quaternion.AngleAxis(angleBetween, axis) * firingDirection;
+                firingDirection2.Normalize();
+
+                firingDirection3 = Quaternion.AngleAxis(-angleBetween, axis) * firingDirection;
+                firingDirection3.Normalize();
+
+                firedPrefab.GetComponent<BoomerangComponent>().axis = axis;
+                firedPrefab.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
+                firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = cSpeed;
+
+                if (base.isAuthority)
+                {
+                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection2), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
+                }
+
+                firedPrefab2.GetComponent<BoomerangComponent>().axis = axis;
+                firedPrefab2.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
+                firedPrefab2.GetComponent<BoomerangComponent>().curveSpeed = cSpeed2;
+
+                if (base.isAuthority)
+                {
+                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab2, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection3), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
+                }
+            }
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+
+            if (base.fixedAge >= this.fireTime)
+            {
+                this.aimRay = base.GetAimRay();
+                this.Fire();
+            }
+            if (base.fixedAge >= this.duration && base.isAuthority)
+            {
+                outer.SetNextStateToMain();
+            }
+        }
+
+        public override InterruptPriority GetMinimumInterruptPriority()
+        {
+            return InterruptPriority.PrioritySkill;
+        }
+    }
+}
