@@ -36,102 +36,13 @@ namespace RelicMod.Modules.Survivors
             bodyPrefab.AddComponent<GlaiveSkillComponent>();
 
             SkillLocator skillLocator = bodyPrefab.GetComponent<SkillLocator>();
-            skillLocator.primary = AddSkill("Primary", CreateSkillDef(new SkillDefInfo
-            {
-                skillName = "RelicDiscThrow",
-                skillNameToken = prefix + "PRIMARY_DISC_NAME",
-                skillDescriptionToken = prefix + "PRIMARY_DISC_DESCRIPTION",
-                activationState = new SerializableEntityStateType(typeof(DiscThrow)),
-                activationStateMachineName = "Weapon",
-                baseMaxStock = 1,
-                rechargeStock = 1,
-                requiredStock = 1,
-                stockToConsume = 1,
-                interruptPriority = InterruptPriority.Any,
-                isCombatSkill = true
-            }));
-            skillLocator.secondary = AddSkill("Secondary", CreateSkillDef(new SkillDefInfo
-            {
-                skillName = "RelicGlaiveThrow",
-                skillNameToken = prefix + "SECONDARY_GLAIVE_NAME",
-                skillDescriptionToken = prefix + "SECONDARY_GLAIVE_DESCRIPTION",
-                activationState = new SerializableEntityStateType(typeof(GlaiveThrow)),
-                activationStateMachineName = "Weapon",
-                baseMaxStock = 1,
-                baseRechargeInterval = 5f,
-                rechargeStock = 1,
-                requiredStock = 1,
-                stockToConsume = 1,
-                fullRestockOnAssign = true,
-                interruptPriority = InterruptPriority.Skill,
-                isCombatSkill = true,
-                mustKeyPress = true
-            }), CreateSkillDef(new SkillDefInfo
-            {
-                skillName = "RelicBoomerangThrow",
-                skillNameToken = prefix + "SECONDARY_BOOMERANG_NAME",
-                skillDescriptionToken = prefix + "SECONDARY_BOOMERANG_DESCRIPTION",
-                activationState = new SerializableEntityStateType(typeof(BoomerangThrow)),
-                activationStateMachineName = "Weapon",
-                baseMaxStock = 1,
-                baseRechargeInterval = 5f,
-                rechargeStock = 1,
-                requiredStock = 1,
-                stockToConsume = 1,
-                fullRestockOnAssign = true,
-                interruptPriority = InterruptPriority.Skill,
-                isCombatSkill = true,
-                mustKeyPress = true
-            }));
-            skillLocator.utility = AddSkill("Utility", CreateSkillDef(new SkillDefInfo
-            {
-                skillName = "RelicMagnetDash",
-                skillNameToken = prefix + "UTILITY_MAGNET_DASH_NAME",
-                skillDescriptionToken = prefix + "UTILITY_MAGNET_DASH_DESCRIPTION",
-                activationState = new SerializableEntityStateType(typeof(MagnetDash)),
-                activationStateMachineName = "Dash",
-                baseMaxStock = 1,
-                baseRechargeInterval = 4f,
-                rechargeStock = 1,
-                requiredStock = 1,
-                stockToConsume = 1,
-                fullRestockOnAssign = true,
-                interruptPriority = InterruptPriority.PrioritySkill,
-                mustKeyPress = true
-            }));
-            skillLocator.special = AddSkill("Special", CreateSkillDef(new SkillDefInfo
-            {
-                skillName = "RelicBulletCatch",
-                skillNameToken = prefix + "SPECIAL_BULLET_CATCH_NAME",
-                skillDescriptionToken = prefix + "SPECIAL_BULLET_CATCH_DESCRIPTION",
-                activationState = new SerializableEntityStateType(typeof(BulletCatch)),
-                activationStateMachineName = "Weapon",
-                baseMaxStock = 1,
-                baseRechargeInterval = 6f,
-                rechargeStock = 1,
-                requiredStock = 1,
-                stockToConsume = 1,
-                fullRestockOnAssign = true,
-                interruptPriority = InterruptPriority.PrioritySkill,
-                mustKeyPress = true
-            }));
-
-            throwBombGlaiveSkillDef = CreateSkillDef(new SkillDefInfo
-            {
-                skillName = "RelicBombGlaive",
-                skillNameToken = prefix + "SECONDARY_BOMB_GLAIVE_NAME",
-                skillDescriptionToken = prefix + "SECONDARY_BOMB_GLAIVE_DESCRIPTION",
-                activationState = new SerializableEntityStateType(typeof(BombDiscThrow)),
-                activationStateMachineName = "Weapon",
-                baseMaxStock = 1,
-                baseRechargeInterval = 5f,
-                rechargeStock = 1,
-                requiredStock = 1,
-                stockToConsume = 1,
-                interruptPriority = InterruptPriority.Skill,
-                isCombatSkill = true,
-                mustKeyPress = true
-            });
+            skillLocator.primary = AddSkill("Primary", CreateSkillDef(SkillInfo("RelicDiscThrow", "PRIMARY_DISC", typeof(DiscThrow), "Weapon", 0f, InterruptPriority.Any)));
+            skillLocator.secondary = AddSkill("Secondary",
+                CreateSkillDef(SkillInfo("RelicGlaiveThrow", "SECONDARY_GLAIVE", typeof(GlaiveThrow), "Weapon", 5f, InterruptPriority.Skill)),
+                CreateSkillDef(SkillInfo("RelicBoomerangThrow", "SECONDARY_BOOMERANG", typeof(BoomerangThrow), "Weapon", 5f, InterruptPriority.Skill)));
+            skillLocator.utility = AddSkill("Utility", CreateSkillDef(SkillInfo("RelicMagnetDash", "UTILITY_MAGNET_DASH", typeof(MagnetDash), "Dash", 4f, InterruptPriority.PrioritySkill)));
+            skillLocator.special = AddSkill("Special", CreateSkillDef(SkillInfo("RelicBulletCatch", "SPECIAL_BULLET_CATCH", typeof(BulletCatch), "Weapon", 6f, InterruptPriority.PrioritySkill)));
+            throwBombGlaiveSkillDef = CreateSkillDef(SkillInfo("RelicBombGlaive", "SECONDARY_BOMB_GLAIVE", typeof(BombDiscThrow), "Weapon", 5f, InterruptPriority.Skill));
 
             SurvivorDef survivorDef = ScriptableObject.CreateInstance<SurvivorDef>();
             survivorDef.cachedName = "Relic";
@@ -183,6 +94,28 @@ namespace RelicMod.Modules.Survivors
             return prefab;
         }
 
+        private static SkillDefInfo SkillInfo(string skillName, string token, Type state, string machineName, float rechargeInterval, InterruptPriority interruptPriority)
+        {
+            return new SkillDefInfo
+            {
+                skillName = skillName,
+                skillNameToken = prefix + token + "_NAME",
+                skillDescriptionToken = prefix + token + "_DESCRIPTION",
+                skillIcon = Assets.blankIcon,
+                activationState = new SerializableEntityStateType(state),
+                activationStateMachineName = machineName,
+                baseMaxStock = 1,
+                baseRechargeInterval = rechargeInterval,
+                rechargeStock = 1,
+                requiredStock = 1,
+                stockToConsume = 1,
+                fullRestockOnAssign = true,
+                interruptPriority = interruptPriority,
+                isCombatSkill = true,
+                mustKeyPress = rechargeInterval > 0f
+            };
+        }
+
         private static SkillDef CreateSkillDef(SkillDefInfo skillDefInfo)
         {
             SkillDef skillDef = ScriptableObject.CreateInstance<SkillDef>();
@@ -190,7 +123,7 @@ namespace RelicMod.Modules.Survivors
             skillDef.skillName = skillDefInfo.skillName;
             skillDef.skillNameToken = skillDefInfo.skillNameToken;
             skillDef.skillDescriptionToken = skillDefInfo.skillDescriptionToken;
-            skillDef.icon = skillDefInfo.skillIcon ?? Assets.blankIcon;
+            skillDef.icon = skillDefInfo.skillIcon;
             skillDef.activationState = skillDefInfo.activationState;
             skillDef.activationStateMachineName = skillDefInfo.activationStateMachineName;
             skillDef.baseMaxStock = skillDefInfo.baseMaxStock;
