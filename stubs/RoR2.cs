@@ -49,9 +49,7 @@ namespace RoR2
     public class DamageInfo
     {
         public float damage;
-        public bool crit;
         public GameObject attacker;
-        public Vector3 position;
     }
 
     public class CharacterBody : MonoBehaviour
@@ -187,7 +185,7 @@ namespace RoR2
             List<HurtBox> hits = new List<HurtBox>();
             search.GetHurtBoxes(hits);
             foreach (HurtBox hurtBox in hits)
-                hurtBox.healthComponent.TakeDamage(new DamageInfo { damage = baseDamage, crit = crit, attacker = attacker, position = position });
+                hurtBox.healthComponent.TakeDamage(new DamageInfo { damage = baseDamage, attacker = attacker });
         }
     }
 
@@ -198,7 +196,6 @@ namespace RoR2
 
         public struct BulletHit
         {
-            public Vector3 point;
             public float distance;
             public HurtBox hitHurtBox;
         }
@@ -228,9 +225,7 @@ namespace RoR2
                     .Select(h => new BulletHit { hitHurtBox = h, distance = Vector3.Dot(h.collider.worldCenter - ray.origin, ray.direction) })
                     .Where(h => h.distance >= 0f && h.distance <= Math.Min(maxDistance, ground.distance) && h.hitHurtBox.Touches(ray.origin + ray.direction * h.distance, radius))
                     .OrderBy(h => h.distance).FirstOrDefault();
-                if (!hit.hitHurtBox) continue;
-                hit.point = ray.origin + ray.direction * hit.distance;
-                (hitCallback ?? DefaultHitCallback)(ref hit);
+                if (hit.hitHurtBox) (hitCallback ?? DefaultHitCallback)(ref hit);
             }
         }
 
@@ -238,7 +233,7 @@ namespace RoR2
         public bool DefaultHitCallback(ref BulletHit hitInfo)
         {
             float falloff = falloffModel == FalloffModel.DefaultBullet ? 0.5f + 0.5f * Mathf.InverseLerp(60f, 25f, hitInfo.distance) : 1f;
-            hitInfo.hitHurtBox.healthComponent.TakeDamage(new DamageInfo { damage = damage * falloff, crit = isCrit, attacker = owner, position = hitInfo.point });
+            hitInfo.hitHurtBox.healthComponent.TakeDamage(new DamageInfo { damage = damage * falloff, attacker = owner });
             return false;
         }
     }

@@ -407,7 +407,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float distance;
     }
 
@@ -428,7 +428,7 @@ namespace UnityEngine
         {
             Vector3 dir = direction.normalized;
             float distance = dir.y < 0 && origin.y >= 0 ? origin.y / -dir.y : float.PositiveInfinity;
-            hitInfo = new RaycastHit { point = origin + dir * distance, normal = Vector3.up, distance = distance };
+            hitInfo = new RaycastHit { point = origin + dir * distance, distance = distance };
             return distance <= maxDistance;
         }
     }

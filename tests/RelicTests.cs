@@ -105,6 +105,7 @@ public class RelicTests
         using Process example = Process.Start(start);
         string output = example.StandardOutput.ReadToEnd();
         example.WaitForExit();
+        Directory.Delete(folder, true);
 
         Assert.Contains("Survivor: Relic (RelicBody)", output);
         Assert.Contains("Enemy: none", output);
