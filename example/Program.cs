@@ -24,9 +24,10 @@ Console.WriteLine(enemy ? $"Enemy: {Language.GetString(enemy.bodyPrefab.GetCompo
 CharacterBody relic = Game.Spawn(survivor.bodyPrefab, Vector3.zero, Vector3.forward, TeamIndex.Player);
 GameObject targetPrefab = enemy ? enemy.bodyPrefab : Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody");
 CharacterBody target = Game.Spawn(targetPrefab, new Vector3(0f, 0f, 20f), -Vector3.forward, TeamIndex.Monster);
+HealthComponent targetHealth = target.GetComponent<HealthComponent>();
 SkillLocator skills = relic.GetComponent<SkillLocator>();
 EntityStateMachine[] machines = relic.GetComponents<EntityStateMachine>();
-Console.WriteLine($"Spawned {relic.name} at {relic.transform.position} and target {target.name} at {target.transform.position}, health {target.GetComponent<HealthComponent>().health}");
+Console.WriteLine($"Spawned {relic.name} at {relic.transform.position} and target {target.name} at {target.transform.position}, health {targetHealth.health}");
 
 foreach (string arg in args)
 {
@@ -35,22 +36,23 @@ foreach (string arg in args)
         for (int i = 0; i < ticks; i++)
         {
             string[] before = machines.Select(m => m.state.GetType().Name).ToArray();
-            float health = target.GetComponent<HealthComponent>().health;
+            float health = targetHealth.health;
             Game.Tick();
             for (int m = 0; m < machines.Length; m++)
                 if (machines[m].state.GetType().Name != before[m]) Console.WriteLine($"  {Time.fixedTime:F2}s {machines[m].customName}: {machines[m].state.GetType().Name}");
-            if (target.GetComponent<HealthComponent>().health != health)
-                Console.WriteLine($"  {Time.fixedTime:F2}s target takes {health - target.GetComponent<HealthComponent>().health:0.##}, health {target.GetComponent<HealthComponent>().health:0.##}");
+            if (targetHealth.health != health)
+                Console.WriteLine($"  {Time.fixedTime:F2}s target takes {health - targetHealth.health:0.##}, health {targetHealth.health:0.##}");
         }
-        Console.WriteLine($"after {ticks} ticks ({Time.fixedTime:F2}s): Relic at {relic.transform.position}, target health {target.GetComponent<HealthComponent>().health:0.##}");
+        Console.WriteLine($"after {ticks} ticks ({Time.fixedTime:F2}s): Relic at {relic.transform.position}, target health {targetHealth.health:0.##}");
         foreach (ProjectileController p in UnityEngine.Object.FindObjectsOfType<ProjectileController>())
             Console.WriteLine($"  {p.name} at {p.transform.position}, collider {(p.GetComponent<SphereCollider>().enabled ? "on" : "off")}");
     }
     else if (arg.Contains('='))
     {
-        GenericSkill skill = Slot(skills, arg.Split('=')[0]);
-        skill.SetBaseSkill(skill.skillFamily.variants[int.Parse(arg.Split('=')[1])].skillDef);
-        Console.WriteLine($"{arg.Split('=')[0]} is {Language.GetString(skill.skillDef.skillNameToken)}");
+        string[] slotAndVariant = arg.Split('=');
+        GenericSkill skill = Slot(skills, slotAndVariant[0]);
+        skill.SetBaseSkill(skill.skillFamily.variants[int.Parse(slotAndVariant[1])].skillDef);
+        Console.WriteLine($"{slotAndVariant[0]} is {Language.GetString(skill.skillDef.skillNameToken)}");
     }
     else
     {
