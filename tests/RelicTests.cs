@@ -27,12 +27,12 @@ public class RelicTests
         Game.Tick();
     }
 
-    static (CharacterBody relic, HealthComponent target) Spawn(float targetDistance = 20f)
+    static (CharacterBody relic, HealthComponent target) Spawn(float targetDistance = 20f, Vector3 at = default)
     {
         Game.Clear();
-        CharacterBody relic = Game.Spawn(RelicSurvivor.bodyPrefab, Vector3.zero, Vector3.forward, TeamIndex.Player);
+        CharacterBody relic = Game.Spawn(RelicSurvivor.bodyPrefab, at, Vector3.forward, TeamIndex.Player);
         GameObject targetPrefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody");
-        HealthComponent target = Game.Spawn(targetPrefab, new Vector3(0f, 0f, targetDistance), -Vector3.forward, TeamIndex.Monster).GetComponent<HealthComponent>();
+        HealthComponent target = Game.Spawn(targetPrefab, at + new Vector3(0f, 0f, targetDistance), -Vector3.forward, TeamIndex.Monster).GetComponent<HealthComponent>();
         target.health = 10000f;
         Game.Tick();
         return (relic, target);
@@ -210,6 +210,45 @@ public class RelicTests
         TickUntil(() => UnityEngine.Object.FindObjectsOfType<BoomerangComponent>().Length == 2);
         Game.Tick();
         return UnityEngine.Object.FindObjectsOfType<BoomerangComponent>();
+    }
+
+    [Fact]
+    public void BoomerangsFlyTheSameArcWhereverRelicStands()
+    {
+        Assert.Equal(FarthestReach(Vector3.zero), FarthestReach(new Vector3(100f, 0f, 0f)), 1);
+    }
+
+    static float FarthestReach(Vector3 at)
+    {
+        (CharacterBody relic, _) = Spawn(20f, at);
+        BoomerangComponent rang = ThrowBoomerangs(relic)[0];
+        float farthest = 0f;
+        for (int i = 0; rang && i < 600; i++)
+        {
+            farthest = Math.Max(farthest, Vector3.Distance(rang.transform.position, at));
+            Game.Tick();
+        }
+        Assert.False(rang);
+        return farthest;
+    }
+
+    [Fact]
+    public void GlaivesAndBoomerangsWhoseThrowerIsGoneAreDestroyed()
+    {
+        foreach (Action<CharacterBody> throwIt in new Action<CharacterBody>[]
+        {
+            relic => relic.GetComponent<SkillLocator>().secondary.ExecuteIfReady(),
+            relic => { relic.GetComponent<GlaiveSkillComponent>().SetSkillOverride(); relic.GetComponent<SkillLocator>().secondary.ExecuteIfReady(); },
+            relic => ThrowBoomerangs(relic),
+        })
+        {
+            (CharacterBody relic, _) = Spawn();
+            throwIt(relic);
+            Assert.True(TickUntil(() => UnityEngine.Object.FindObjectsOfType<ProjectileController>().Length > 0));
+            UnityEngine.Object.Destroy(relic.gameObject);
+            Game.Tick(2);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<ProjectileController>());
+        }
     }
 
     [Fact]

@@ -39,6 +39,7 @@ namespace RelicMod.Modules.Components
 		public float curveSpeed;
 		private float rotationSpeed2;
 		private float stopwatch2;
+		private float distanceToSecond;
 
 		private float attackStopwatch;
 		private float attackInterval = 0.1f;
@@ -68,6 +69,12 @@ namespace RelicMod.Modules.Components
 
 		private void FixedUpdate()
         {
+			if (!this.controller.owner)
+			{
+				Destroy(base.gameObject);
+				return;
+			}
+
 			attackStopwatch += Time.fixedDeltaTime;
 			var targetBody = this.controller.owner.GetComponent<CharacterBody>();
 			if (targetBody)
@@ -128,7 +135,7 @@ namespace RelicMod.Modules.Components
 			if (steer)
 			{
 				this.stopwatch2 += Time.fixedDeltaTime;
-				var firstToSecond = (this.firstTarget - this.secondTarget).magnitude;
+				var firstToSecond = this.distanceToSecond;
 				var secondToCurrentPos = (this.secondTarget - transform.position).magnitude;
 
 				this.rotationSpeed2 = Mathf.Lerp(this.maxRotationSpeed, this.minRotationSpeed, secondToCurrentPos / firstToSecond);
@@ -166,7 +173,7 @@ namespace RelicMod.Modules.Components
 
 			secondTarget = projectedPosition;
 
-			float distanceToSecond = (transform.position - secondTarget).magnitude;
+			this.distanceToSecond = (transform.position - secondTarget).magnitude;
 			var direction = (transform.position - secondTarget).normalized;
 
 			var directionX = direction.x;

@@ -77,6 +77,12 @@ namespace RelicMod.Modules.Components
 
 		private void FixedUpdate()
 		{
+			if (!this.controller.owner)
+			{
+				Destroy(base.gameObject);
+				return;
+			}
+
 			if (!seek)
 				this.lifeStopwatch += Time.fixedDeltaTime;
 			if (this.lifeStopwatch >= this.timeBeforeReturning && !bounce)

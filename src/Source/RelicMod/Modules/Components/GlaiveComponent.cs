@@ -82,6 +82,13 @@ namespace RelicMod.Modules.Components
 
         private void FixedUpdate()
         {
+            if (!controller.owner)
+            {
+                Destroy(gameObject);
+                if (areaIndicatorInstance) Destroy(areaIndicatorInstance);
+                return;
+            }
+
             SearchForTarget();
             grab = false;
             CharacterBody body = controller.owner.GetComponent<CharacterBody>();
