@@ -105,8 +105,3 @@ namespace EntityStates.Commando.CommandoWeapon
         public static GameObject hitEffectPrefab;
     }
 }
-
-namespace EntityStates.Bandit2.Weapon
-{
-    public class FireShotgun2 : BaseState { }
-}

@@ -2,7 +2,6 @@ using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
 using RoR2.Projectile;
-using EntityStates.Bandit2.Weapon;
 using EntityStates.Huntress;
 
 namespace RelicMod.Modules.Components
