@@ -120,7 +120,7 @@ namespace RelicMod.Modules.Components
             {
 				var vectorDist = this.firstTarget - transform.position;
 
-				this.transform.RotateAround(this.axis, -this.curveSpeed * 0.017453292f * Time.fixedDeltaTime);
+				this.transform.RotateAround(this.axis, -this.curveSpeed * Mathf.Deg2Rad * Time.fixedDeltaTime);
 
 				if (vectorDist.magnitude <= 1f)
                 {
@@ -148,7 +148,7 @@ namespace RelicMod.Modules.Components
 				var targetFwdStraight = this.controller.owner.transform.position - transform.position;
 
 				transform.forward = targetFwdStraight;
-				transform.forward = Vector3.RotateTowards(transform.forward, targetFwdStraight, this.rotationSpeed3 * 0.017453292f * Time.fixedDeltaTime, 0);
+				transform.forward = Vector3.RotateTowards(transform.forward, targetFwdStraight, this.rotationSpeed3 * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
 			}
 
 			this.stopwatch += Time.fixedDeltaTime;

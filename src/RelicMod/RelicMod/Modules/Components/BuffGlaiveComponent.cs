@@ -95,7 +95,7 @@ namespace RelicMod.Modules.Components
 			{
 				this.stopwatch += Time.fixedDeltaTime;
 
-				transform.RotateAround(this.axis, this.curveSpeed * 0.017453292f * Time.fixedDeltaTime);
+				transform.RotateAround(this.axis, this.curveSpeed * Mathf.Deg2Rad * Time.fixedDeltaTime);
 
 				float scale = Mathf.Lerp(0, pickupRange, this.stopwatch / this.timeToImpact);
 
@@ -108,7 +108,7 @@ namespace RelicMod.Modules.Components
                 {
 					if (!dead2)
                     {
-						transform.forward = Vector3.RotateTowards(transform.forward, Vector3.down, (this.curveSpeed / 2) * 0.017453292f * Time.fixedDeltaTime, 0);
+						transform.forward = Vector3.RotateTowards(transform.forward, Vector3.down, (this.curveSpeed / 2) * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
 						this.simple.desiredForwardSpeed *= 1 + .75f * Time.fixedDeltaTime;
 						GetComponent<SphereCollider>().enabled = true;
 						if (areaIndicatorInstance)
@@ -152,7 +152,7 @@ namespace RelicMod.Modules.Components
 
 		private void FindArcLength(int numRectangles, float distanceBetween)
         {
-			var angleRad = this.bounceAngle * 0.017453292f;
+			var angleRad = this.bounceAngle * Mathf.Deg2Rad;
 
 			this.ShitFuckingTriangles(numRectangles, distanceBetween/2f, angleRad, numRectangles);
 			this.distanceToTravel *= 2;
@@ -210,7 +210,7 @@ namespace RelicMod.Modules.Components
 
 			this.simple.desiredForwardSpeed = this.distanceToTravel / this.timeToImpact;
 
-			var bounceAngleRad = this.bounceAngle * 0.017453292f;
+			var bounceAngleRad = this.bounceAngle * Mathf.Deg2Rad;
 			transform.forward = (target - transform.position).normalized;
 			axis = transform.right;
 			transform.RotateAround(this.axis, -bounceAngleRad);

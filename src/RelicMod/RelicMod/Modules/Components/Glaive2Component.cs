@@ -92,7 +92,7 @@ namespace RelicMod.Modules.Components
 			{
 				this.stopwatch += Time.fixedDeltaTime;
 
-				base.transform.RotateAround(this.axis, this.curveSpeed * 0.017453292f * Time.fixedDeltaTime);
+				base.transform.RotateAround(this.axis, this.curveSpeed * Mathf.Deg2Rad * Time.fixedDeltaTime);
 
 				if (this.stopwatch >= this.timeToImpact / 3)
                 {
@@ -105,7 +105,7 @@ namespace RelicMod.Modules.Components
 				this.stopwatch += Time.fixedDeltaTime;
 
 				var target = controller.owner.transform.position - base.transform.position;
-				base.transform.forward = Vector3.RotateTowards(base.transform.forward, target, this.curveSpeed * 0.017453292f * Time.fixedDeltaTime, 0);
+				base.transform.forward = Vector3.RotateTowards(base.transform.forward, target, this.curveSpeed * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
             }
 
 			if (this.seek || this.bounce)
@@ -158,7 +158,7 @@ namespace RelicMod.Modules.Components
 
 		private void FindArcLength(int numRectangles, float distanceBetween)
 		{
-			var angleRad = this.bounceAngle * 0.017453292f;
+			var angleRad = this.bounceAngle * Mathf.Deg2Rad;
 
 			this.ShitFuckingTriangles(numRectangles, distanceBetween / 2f, angleRad, numRectangles);
 			this.distanceToTravel *= 2;
@@ -216,7 +216,7 @@ namespace RelicMod.Modules.Components
 
 			this.simple.desiredForwardSpeed = this.distanceToTravel / this.timeToImpact;
 
-			var bounceAngleRad = this.bounceAngle * 0.017453292f;
+			var bounceAngleRad = this.bounceAngle * Mathf.Deg2Rad;
 			base.transform.forward = (target - base.transform.position).normalized;
 			axis = base.transform.right;
 			base.transform.RotateAround(this.axis, -bounceAngleRad);
