@@ -27,7 +27,7 @@ namespace RelicMod.Modules.Components
 		private float blastRadius = 5f;
 
 		private float rotDuration = 0.67f;
-		private float rotationSpeed3 = 240f;
+		private float returnRotationSpeed = 240f;
 
 		private Transform transform;
 		private ProjectileController controller;
@@ -36,8 +36,8 @@ namespace RelicMod.Modules.Components
 		private Vector3 vectorOwnerMoved;
 		private Vector3 initialOwnerPosition;
 		public float curveSpeed;
-		private float rotationSpeed2;
-		private float stopwatch2;
+		private float steerRotationSpeed;
+		private float steerStopwatch;
 		private float distanceToSecond;
 
 		private float attackStopwatch;
@@ -75,10 +75,10 @@ namespace RelicMod.Modules.Components
 			}
 
 			attackStopwatch += Time.fixedDeltaTime;
-			var targetBody = this.controller.owner.GetComponent<CharacterBody>();
-			if (targetBody)
+			var ownerBody = this.controller.owner.GetComponent<CharacterBody>();
+			if (ownerBody)
             {
-				var esm = targetBody.GetComponents<EntityStateMachine>()[1];
+				var esm = ownerBody.GetComponents<EntityStateMachine>()[1];
 				if (esm)
                 {
 					if (esm.state.ToString() == "RelicMod.SkillStates.BulletCatch")
@@ -133,22 +133,22 @@ namespace RelicMod.Modules.Components
 
 			if (steer)
 			{
-				this.stopwatch2 += Time.fixedDeltaTime;
+				this.steerStopwatch += Time.fixedDeltaTime;
 				var firstToSecond = this.distanceToSecond;
 				var secondToCurrentPos = (this.secondTarget - transform.position).magnitude;
 
-				this.rotationSpeed2 = Mathf.Lerp(this.maxRotationSpeed, this.minRotationSpeed, secondToCurrentPos / firstToSecond);
+				this.steerRotationSpeed = Mathf.Lerp(this.maxRotationSpeed, this.minRotationSpeed, secondToCurrentPos / firstToSecond);
 				var targetRot = Quaternion.LookRotation(secondTarget - transform.localPosition);
-				transform.localRotation = Quaternion.RotateTowards(transform.localRotation, targetRot, this.rotationSpeed2 * Time.fixedDeltaTime);
+				transform.localRotation = Quaternion.RotateTowards(transform.localRotation, targetRot, this.steerRotationSpeed * Time.fixedDeltaTime);
 			}
 
-			if (this.stopwatch2 >= this.rotDuration)
+			if (this.steerStopwatch >= this.rotDuration)
 			{
 				this.steer = false;
 				var targetFwdStraight = this.controller.owner.transform.position - transform.position;
 
 				transform.forward = targetFwdStraight;
-				transform.forward = Vector3.RotateTowards(transform.forward, targetFwdStraight, this.rotationSpeed3 * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
+				transform.forward = Vector3.RotateTowards(transform.forward, targetFwdStraight, this.returnRotationSpeed * Mathf.Deg2Rad * Time.fixedDeltaTime, 0);
 			}
 
 			this.stopwatch += Time.fixedDeltaTime;

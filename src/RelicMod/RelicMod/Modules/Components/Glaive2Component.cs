@@ -160,19 +160,19 @@ namespace RelicMod.Modules.Components
 		{
 			var angleRad = this.bounceAngle * Mathf.Deg2Rad;
 
-			this.ShitFuckingTriangles(numRectangles, distanceBetween / 2f, angleRad, numRectangles);
+			this.SumTriangleHypotenuses(numRectangles, distanceBetween / 2f, angleRad, numRectangles);
 			this.distanceToTravel *= 2;
 		}
 
-		private void ShitFuckingTriangles(int numRectangles, float distance, float angle, int i)
+		private void SumTriangleHypotenuses(int numRectangles, float distance, float angle, int i)
 		{
 			if (i > 0)
 			{
-				var base2 = distance / numRectangles;
-				this.distanceToTravel += base2 / (float)System.Math.Cos(angle);
+				var adjacent = distance / numRectangles;
+				this.distanceToTravel += adjacent / (float)System.Math.Cos(angle);
 
-				var angle2 = angle - angle / numRectangles;
-				this.ShitFuckingTriangles(numRectangles, distance, angle2, i - 1);
+				var nextAngle = angle - angle / numRectangles;
+				this.SumTriangleHypotenuses(numRectangles, distance, nextAngle, i - 1);
 			}
 		}
 
@@ -181,31 +181,31 @@ namespace RelicMod.Modules.Components
 			var owner = this.controller.owner;
 			var motor = owner.GetComponent<CharacterMotor>();
 			Vector3 projectedPosition = motor.transform.position + this.vectorOwnerMoved * this.timeToImpact;
-			Vector3 a = motor.velocity;
-			a.y /= 2f;
+			Vector3 velocity = motor.velocity;
+			velocity.y /= 2f;
 
-			Vector3 projectedPosition2 = owner.transform.position + a * this.timeToImpact;
-			Vector3 normalized = (projectedPosition + projectedPosition2) / 2;
+			Vector3 projectedPosition2 = owner.transform.position + velocity * this.timeToImpact;
+			Vector3 vectorPrediction = (projectedPosition + projectedPosition2) / 2;
 
-			if (normalized.y - owner.transform.position.y > 3)
+			if (vectorPrediction.y - owner.transform.position.y > 3)
 			{
-				normalized.y = owner.transform.position.y + 3;
+				vectorPrediction.y = owner.transform.position.y + 3;
 			}
 
 			float x = UnityEngine.Random.Range(-this.maxRandomOffsetXZ, this.maxRandomOffsetXZ);
 			float z = UnityEngine.Random.Range(-this.maxRandomOffsetXZ, this.maxRandomOffsetXZ);
 
-			normalized += new Vector3(x, 0, z);
+			vectorPrediction += new Vector3(x, 0, z);
 
 			float y = UnityEngine.Random.Range(-this.maxRandomOffsetY, this.maxRandomOffsetY);
 
-			var start = new Vector3(normalized.x, normalized.y + 10f, normalized.z);
-			if (Physics.Raycast(start, normalized - start, out RaycastHit raycastHit, 10f, LayerIndex.world.mask))
+			var start = new Vector3(vectorPrediction.x, vectorPrediction.y + 10f, vectorPrediction.z);
+			if (Physics.Raycast(start, vectorPrediction - start, out RaycastHit raycastHit, 10f, LayerIndex.world.mask))
 			{
-				normalized = raycastHit.point;
+				vectorPrediction = raycastHit.point;
 			}
 
-			target = normalized;
+			target = vectorPrediction;
 
 			var distance = (base.transform.position - target).magnitude;
 

@@ -18,7 +18,7 @@ namespace RelicMod.Modules.Components
         private bool bounce;
         private bool magnet;
         private bool dead;
-        private bool dead2;
+        private bool forgiveTimeOver;
         private bool grab;
         private float deadStopwatch;
         private float bounceAngle;
@@ -109,7 +109,7 @@ namespace RelicMod.Modules.Components
             if (magnet)
             {
                 dead = false;
-                dead2 = false;
+                forgiveTimeOver = false;
                 bounce = false;
                 if (!grab) GetComponent<SphereCollider>().enabled = false;
                 target = controller.owner.transform.position;
@@ -129,7 +129,7 @@ namespace RelicMod.Modules.Components
                 if (areaIndicatorInstance) areaIndicatorInstance.transform.localScale = new Vector3(radius, radius, radius);
                 var initialTargetPos = target - controller.owner.transform.position;
 
-                if (stopwatch >= timeToImpact && !dead2)
+                if (stopwatch >= timeToImpact && !forgiveTimeOver)
                 {
                     transform.forward = Vector3.RotateTowards(transform.forward, Vector3.down, curveSpeed / 2 * (Mathf.PI / 180) * Time.fixedDeltaTime, 0.0f);
                     simple.desiredForwardSpeed *= 1 + 0.75f * Time.fixedDeltaTime;
@@ -141,10 +141,10 @@ namespace RelicMod.Modules.Components
             if (dead)
             {
                 deadStopwatch += Time.fixedDeltaTime;
-                if (deadStopwatch >= forgiveTimer) dead2 = true;
+                if (deadStopwatch >= forgiveTimer) forgiveTimeOver = true;
             }
 
-            if ((bounce || magnet) && !dead2)
+            if ((bounce || magnet) && !forgiveTimeOver)
             {
                 Vector3 vectorProjectilePlayer = transform.position - controller.owner.transform.position;
                 Vector3 vectorProjTarget = transform.position - target;
@@ -170,18 +170,18 @@ namespace RelicMod.Modules.Components
         {
             //Keep angle in radians
             float angleInRadians = bounceAngle * (Mathf.PI / 180);
-            ShitFuckingTriangles(numRectangles, distanceBetween / 2, angleInRadians, numRectangles);
+            SumTriangleHypotenuses(numRectangles, distanceBetween / 2, angleInRadians, numRectangles);
             distanceToTravel *= 2;
         }
 
-        private void ShitFuckingTriangles(int numRectangles, float distance, float angle, int i)
+        private void SumTriangleHypotenuses(int numRectangles, float distance, float angle, int i)
         {
             if (i > 0)
             {
                 var adjacent = distance / numRectangles;
                 distanceToTravel += adjacent / (float)Math.Cos(angle);
                 angle -= angle / numRectangles;
-                ShitFuckingTriangles(numRectangles, distance, angle, i - 1);
+                SumTriangleHypotenuses(numRectangles, distance, angle, i - 1);
             }
         }
 

@@ -29,9 +29,9 @@ namespace RelicMod.SkillStates
             {
                 machine.SetNextStateToMain();
                 duration = 0;
-                Vector3 a = base.characterMotor.velocity.normalized + base.inputBank.moveVector;
-                float b = base.characterMotor.velocity.magnitude * speedPenalty;
-                base.characterMotor.ApplyForce((a * b) * this.bonusDashForce, false, false);
+                Vector3 direction = base.characterMotor.velocity.normalized + base.inputBank.moveVector;
+                float speed = base.characterMotor.velocity.magnitude * speedPenalty;
+                base.characterMotor.ApplyForce((direction * speed) * this.bonusDashForce, false, false);
                 base.SmallHop(base.characterMotor, 9);
             }
             else if (!base.isGrounded) base.characterMotor.velocity.y = smallHopStrength;

@@ -81,11 +81,11 @@ namespace RelicMod.SkillStates
                 float dirY = firingDirection.y;
                 float dirZ = firingDirection.z;
 
-                float sqrtParam = (float)Math.Sqrt(Math.Pow(dirX, 2) + Math.Pow(dirZ, 2));
+                float distanceXZ = (float)Math.Sqrt(Math.Pow(dirX, 2) + Math.Pow(dirZ, 2));
 
-                rotationAxis.y = sqrtParam;
-                rotationAxis.x = -dirY * dirX / sqrtParam;
-                rotationAxis.z = -dirY * dirZ / sqrtParam;
+                rotationAxis.y = distanceXZ;
+                rotationAxis.x = -dirY * dirX / distanceXZ;
+                rotationAxis.z = -dirY * dirZ / distanceXZ;
 
                 Vector3 axis = rotationAxis;
 

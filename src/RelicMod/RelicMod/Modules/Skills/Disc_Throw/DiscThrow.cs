@@ -32,7 +32,7 @@ namespace RelicMod.SkillStates
         private float duration;
         private bool hasFired;
         private bool extraShot;
-        private bool hasFired2;
+        private bool hasFiredExtraShot;
         private Animator animator;
         private Ray aimRay;
 
@@ -54,7 +54,7 @@ namespace RelicMod.SkillStates
 
         public override void OnExit()
         {
-            if (hasFired && !hasFired2) Fire();
+            if (hasFired && !hasFiredExtraShot) Fire();
             if (base.characterBody.HasBuff(Modules.Buffs.discBuff) && discBuff)
             {
                 base.characterBody.ClearTimedBuffs(Modules.Buffs.discBuff);
@@ -67,7 +67,7 @@ namespace RelicMod.SkillStates
             if (!this.hasFired)
             {
                 this.aimRay = base.GetAimRay();
-                if (this.extraShot) this.hasFired2 = true;
+                if (this.extraShot) this.hasFiredExtraShot = true;
 
                 this.hasFired = true;
                 Vector3 firingOrigin = this.aimRay.origin;
@@ -77,10 +77,10 @@ namespace RelicMod.SkillStates
                     BulletAttack bulletAttack = null;
 
                     Ray aimRay = base.GetAimRay();
-                    string target = "MuzzleLeft";
-                    if (this.hasFired2) target = "MuzzleRight";
+                    string muzzle = "MuzzleLeft";
+                    if (this.hasFiredExtraShot) muzzle = "MuzzleRight";
                     GameObject tracer = tracerEffectPrefab;
-                    float bonusDamageCoefficient = damageCoefficient * damageStat;
+                    float bulletDamage = damageCoefficient * damageStat;
                     BulletAttack.FalloffModel falloff = BulletAttack.FalloffModel.DefaultBullet;
                     float maxRange = DiscThrow.range;
 
@@ -90,7 +90,7 @@ namespace RelicMod.SkillStates
                     }
                     else
                     {
-                        bonusDamageCoefficient *= 2;
+                        bulletDamage *= 2;
                         tracer = tracer2EffectPrefab;
                         Util.PlayAttackSpeedSound(EntityStates.LunarGolem.FireTwinShots.attackSoundString, base.gameObject, EntityStates.LunarGolem.FireTwinShots.fireSoundPlaybackRate * 2.5f);
                         falloff = BulletAttack.FalloffModel.None;
@@ -102,7 +102,7 @@ namespace RelicMod.SkillStates
                         bulletCount = (uint)1,
                         aimVector = aimRay.direction,
                         origin = aimRay.origin,
-                        damage = bonusDamageCoefficient,
+                        damage = bulletDamage,
                         damageColorIndex = DamageColorIndex.Default,
                         damageType = DamageType.Generic,
                         falloffModel = falloff,
@@ -113,7 +113,7 @@ namespace RelicMod.SkillStates
                         maxSpread = 0f,
                         isCrit = crit,
                         owner = base.gameObject,
-                        muzzleName = target,
+                        muzzleName = muzzle,
                         smartCollision = false,
                         procChainMask = default,
                         procCoefficient = procCoefficient,
@@ -136,7 +136,7 @@ namespace RelicMod.SkillStates
                     bulletAttack.Fire();
                 }
                 
-                if (!this.hasFired2)
+                if (!this.hasFiredExtraShot)
                 {
                     duration *= 0.85f;
                 }
