@@ -102,8 +102,6 @@ namespace RelicMod.Modules.Components
 				if (areaIndicatorInstance)
 					areaIndicatorInstance.transform.localScale = new Vector3(scale, scale, scale);
 
-				var vectorDist = this.target - controller.owner.transform.position;
-
 				if (this.stopwatch >= this.timeToImpact)
                 {
 					if (!forgiveTimeOver)
@@ -229,7 +227,6 @@ namespace RelicMod.Modules.Components
 				this.sphereSearch.OrderCandidatesByDistance();
 				this.sphereSearch.FilterCandidatesByDistinctHurtBoxEntities();
 				this.sphereSearch.GetHurtBoxes(ProjectileSphereTargetFinder.foundHurtBoxes);
-				HurtBox hurtBox = null;
 
 				if (ProjectileSphereTargetFinder.foundHurtBoxes.Count > 0)
 				{

@@ -95,7 +95,6 @@ namespace RelicMod.Modules.Components
             if (body)
             {
                 var stateMachine = body.GetComponents<EntityStateMachine>()[2];
-                var stateMachine2 = body.GetComponents<EntityStateMachine>()[1];
 
                 if (stateMachine)
                 {
@@ -127,7 +126,6 @@ namespace RelicMod.Modules.Components
                 transform.RotateAround(axis, curveSpeed * (Mathf.PI / 180) * Time.fixedDeltaTime);
                 var radius = Mathf.Lerp(0, pickupRange, stopwatch / timeToImpact);
                 if (areaIndicatorInstance) areaIndicatorInstance.transform.localScale = new Vector3(radius, radius, radius);
-                var initialTargetPos = target - controller.owner.transform.position;
 
                 if (stopwatch >= timeToImpact && !forgiveTimeOver)
                 {
@@ -238,7 +236,6 @@ namespace RelicMod.Modules.Components
                 sphereSearch.OrderCandidatesByDistance();
                 sphereSearch.FilterCandidatesByDistinctHurtBoxEntities();
                 sphereSearch.GetHurtBoxes(ProjectileSphereTargetFinder.foundHurtBoxes);
-                HurtBox hurtBox = null;
 
                 if (ProjectileSphereTargetFinder.foundHurtBoxes.Count > 0)
                 {

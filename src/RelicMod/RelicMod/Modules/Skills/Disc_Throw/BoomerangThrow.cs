@@ -54,10 +54,8 @@ namespace RelicMod.SkillStates
                 this.hasFired = true;
 
                 GameObject firedPrefab = Projectiles.rangPrefab;
-                GameObject firedPrefab2 = Projectiles.rangPrefab;
 
                 BoomerangComponent firedComponent = firedPrefab.GetComponent<BoomerangComponent>();
-                BoomerangComponent firedComponent2 = firedPrefab2.GetComponent<BoomerangComponent>();
 
                 this.aimRay = base.GetAimRay();
 
@@ -87,15 +85,13 @@ namespace RelicMod.SkillStates
                 rotationAxis.x = -dirY * dirX / distanceXZ;
                 rotationAxis.z = -dirY * dirZ / distanceXZ;
 
-                Vector3 axis = rotationAxis;
-
-                firingDirection2 = Quaternion.AngleAxis(angleBetween, axis) * firingDirection;
+                firingDirection2 = Quaternion.AngleAxis(angleBetween, rotationAxis) * firingDirection;
                 firingDirection2.Normalize();
 
-                firingDirection3 = Quaternion.AngleAxis(-angleBetween, axis) * firingDirection;
+                firingDirection3 = Quaternion.AngleAxis(-angleBetween, rotationAxis) * firingDirection;
                 firingDirection3.Normalize();
 
-                firedPrefab.GetComponent<BoomerangComponent>().axis = axis;
+                firedPrefab.GetComponent<BoomerangComponent>().axis = rotationAxis;
                 firedPrefab.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
                 firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = cSpeed;
 
@@ -104,13 +100,13 @@ namespace RelicMod.SkillStates
                     RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection2), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
                 }
 
-                firedPrefab2.GetComponent<BoomerangComponent>().axis = axis;
-                firedPrefab2.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
-                firedPrefab2.GetComponent<BoomerangComponent>().curveSpeed = cSpeed2;
+                firedPrefab.GetComponent<BoomerangComponent>().axis = rotationAxis;
+                firedPrefab.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
+                firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = cSpeed2;
 
                 if (base.isAuthority)
                 {
-                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab2, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection3), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
+                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection3), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
                 }
             }
         }

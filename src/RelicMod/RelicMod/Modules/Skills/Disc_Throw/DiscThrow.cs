@@ -70,13 +70,10 @@ namespace RelicMod.SkillStates
                 if (this.extraShot) this.hasFiredExtraShot = true;
 
                 this.hasFired = true;
-                Vector3 firingOrigin = this.aimRay.origin;
-                Vector3 firingDirection = this.aimRay.direction;
                 if (base.isAuthority)
                 {
                     BulletAttack bulletAttack = null;
 
-                    Ray aimRay = base.GetAimRay();
                     string muzzle = "MuzzleLeft";
                     if (this.hasFiredExtraShot) muzzle = "MuzzleRight";
                     GameObject tracer = tracerEffectPrefab;
@@ -99,7 +96,7 @@ namespace RelicMod.SkillStates
 
                     bulletAttack = new BulletAttack
                     {
-                        bulletCount = (uint)1,
+                        bulletCount = 1,
                         aimVector = aimRay.direction,
                         origin = aimRay.origin,
                         damage = bulletDamage,
