@@ -66,13 +66,13 @@ namespace RelicMod.SkillStates
 
                 float angleBetween = projectileAngle;
 
-                float cSpeed = 2 * angleBetween / distanceTime;
-                float cSpeed2 = -2 * angleBetween / distanceTime;
+                float rightCurveSpeed = 2 * angleBetween / distanceTime;
+                float leftCurveSpeed = -2 * angleBetween / distanceTime;
 
                 Vector3 firingOrigin = this.aimRay.origin;
                 Vector3 firingDirection = this.aimRay.direction;
-                Vector3 firingDirection2;
-                Vector3 firingDirection3;
+                Vector3 rightFiringDirection;
+                Vector3 leftFiringDirection;
                 Vector3 rotationAxis = Vector3.zero;
 
                 float dirX = firingDirection.x;
@@ -85,28 +85,28 @@ namespace RelicMod.SkillStates
                 rotationAxis.x = -dirY * dirX / distanceXZ;
                 rotationAxis.z = -dirY * dirZ / distanceXZ;
 
-                firingDirection2 = Quaternion.AngleAxis(angleBetween, rotationAxis) * firingDirection;
-                firingDirection2.Normalize();
+                rightFiringDirection = Quaternion.AngleAxis(angleBetween, rotationAxis) * firingDirection;
+                rightFiringDirection.Normalize();
 
-                firingDirection3 = Quaternion.AngleAxis(-angleBetween, rotationAxis) * firingDirection;
-                firingDirection3.Normalize();
+                leftFiringDirection = Quaternion.AngleAxis(-angleBetween, rotationAxis) * firingDirection;
+                leftFiringDirection.Normalize();
 
                 firedPrefab.GetComponent<BoomerangComponent>().axis = rotationAxis;
                 firedPrefab.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
-                firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = cSpeed;
+                firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = rightCurveSpeed;
 
                 if (base.isAuthority)
                 {
-                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection2), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
+                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(rightFiringDirection), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
                 }
 
                 firedPrefab.GetComponent<BoomerangComponent>().axis = rotationAxis;
                 firedPrefab.GetComponent<BoomerangComponent>().firstTarget = this.aimRay.direction * distance + this.aimRay.origin;
-                firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = cSpeed2;
+                firedPrefab.GetComponent<BoomerangComponent>().curveSpeed = leftCurveSpeed;
 
                 if (base.isAuthority)
                 {
-                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(firingDirection3), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
+                    RoR2.Projectile.ProjectileManager.instance.FireProjectile(firedPrefab, firingOrigin, Util.QuaternionSafeLookRotation(leftFiringDirection), base.gameObject, damageCoefficient * damageStat, 0f, RollCrit(), RoR2.DamageColorIndex.Default, null, -1f);
                 }
             }
         }
