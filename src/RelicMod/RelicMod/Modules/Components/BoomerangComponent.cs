@@ -134,10 +134,9 @@ namespace RelicMod.Modules.Components
 			if (steer)
 			{
 				this.steerStopwatch += Time.fixedDeltaTime;
-				var firstToSecond = this.distanceToSecond;
 				var secondToCurrentPos = (this.secondTarget - transform.position).magnitude;
 
-				this.steerRotationSpeed = Mathf.Lerp(this.maxRotationSpeed, this.minRotationSpeed, secondToCurrentPos / firstToSecond);
+				this.steerRotationSpeed = Mathf.Lerp(this.maxRotationSpeed, this.minRotationSpeed, secondToCurrentPos / this.distanceToSecond);
 				var targetRot = Quaternion.LookRotation(secondTarget - transform.localPosition);
 				transform.localRotation = Quaternion.RotateTowards(transform.localRotation, targetRot, this.steerRotationSpeed * Time.fixedDeltaTime);
 			}
